@@ -13,10 +13,10 @@ namespace Autodesk.AutoCAD.Windows
     public class QuickViewDocumentsControl : QuickViewControl
     {
         /// <summary>
-        /// iLevelItemCloseAll receives the active item's index within its level, as passed by
+        /// iItemIndex receives the active item's index within its level, as passed by
         /// CallCommand.
         /// </summary>
-        public delegate void PerformQVCommand(QVCommand command, int iLevel, int iLevelItemCloseAll);
+        public delegate void PerformQVCommand(QVCommand command, int iLevel, int iItemIndex);
 
         //Commands offered by the documents context menu
         public enum QVCommand { WindowsArrangeIcons = 0, WindowsTileVertically = 1, WindowsTileHorizontally = 2, WindowsCascade = 3, CopyFileAsALink = 4, CloseAll = 5, CloseOtherFiles = 6, SaveAll = 7, CloseFile = 8 };

@@ -89,9 +89,9 @@ namespace QuickViewHost
         }
 
         //The host's window arranging, closing and saving is not rebuilt: the command is only reported
-        private static void PerformQVCommand(QuickViewDocumentsControl.QVCommand command, int iLevel, int iLevelItemCloseAll)
+        private static void PerformQVCommand(QuickViewDocumentsControl.QVCommand command, int iLevel, int iItemIndex)
         {
-            Console.WriteLine("{0} at level {1}, index {2}", command, iLevel, iLevelItemCloseAll);
+            Console.WriteLine("{0} at level {1}, index {2}", command, iLevel, iItemIndex);
         }
     }
 }
