@@ -165,7 +165,7 @@ namespace Autodesk.AutoCAD.Windows
         {
             get
             {
-                return (object)GetValue(mCustomDataProperty);
+                return GetValue(mCustomDataProperty);
             }
             set
             {

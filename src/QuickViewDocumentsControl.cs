@@ -143,11 +143,9 @@ namespace Autodesk.AutoCAD.Windows
 
                 if (Autodesk.AutoCAD.Internal.Utils.IsDocumentInBlockEditor(doc))
                 {
-                    string str = (string)Module.Resources["QV_BeditLayoutOptionsNotAvailable"];
-                    str = str + "\n";
                     // The message goes to the MDI active document, which is not necessarily the
                     // block editor document tested above.
-                    Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(str);
+                    Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage((string)Module.Resources["QV_BeditLayoutOptionsNotAvailable"] + "\n");
                     return;
                 }
 
@@ -280,8 +278,7 @@ namespace Autodesk.AutoCAD.Windows
             ResourceDictionary dict = System.Windows.Application.LoadComponent(new Uri("/AcWindows;component/QuickView/ControlPanelDictionary.xaml", UriKind.Relative)) as ResourceDictionary;
             if (dict != null)
             {
-                Border bd;
-                bd = dict["QVControlPanel"] as Border;
+                Border bd = dict["QVControlPanel"] as Border;
                 StackPanel sp = bd.Child as StackPanel;
 
                 // Buttons are appended to the panel in this order, which sets their on-screen

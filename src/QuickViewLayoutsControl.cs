@@ -106,9 +106,7 @@ namespace Autodesk.AutoCAD.Windows
 
             if (Autodesk.AutoCAD.Internal.Utils.IsDocumentInBlockEditor(doc))
             {
-                string str = (string)Module.Resources["QV_BeditLayoutOptionsNotAvailable"];
-                str = str + "\n";
-                doc.Editor.WriteMessage(str);
+                doc.Editor.WriteMessage((string)Module.Resources["QV_BeditLayoutOptionsNotAvailable"] + "\n");
                 return;
             }
 
@@ -137,8 +135,7 @@ namespace Autodesk.AutoCAD.Windows
             ResourceDictionary dict = System.Windows.Application.LoadComponent(new Uri("/AcWindows;component/QuickView/ControlPanelDictionary.xaml", UriKind.Relative)) as ResourceDictionary;
             if (dict != null)
             {
-                Border bd;
-                bd = dict["QVControlPanel"] as Border;
+                Border bd = dict["QVControlPanel"] as Border;
                 StackPanel sp = bd.Child as StackPanel;
 
                 mQVPinButton = Util.AddButton(dict, "QVPinButton", QVPinButton_Click, sp);
